@@ -8,6 +8,12 @@ namespace Calculator
 	{
 		public const string xmlTag = "graphitems";
 
+		// a new list starts with its "+" row
+		public GraphItemCollection()
+		{
+			AddNewItem();
+		}
+
 		public new void Add(GraphItem item)
 		{
 			RemoveNewItem();
