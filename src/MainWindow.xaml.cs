@@ -57,7 +57,7 @@ namespace Calculator
 
 		protected override void OnClosing(System.ComponentModel.CancelEventArgs e)
 		{
-			XmlTextWriter wr = new XmlTextWriter(CfgFilename, Encoding.Default);
+			XmlTextWriter wr = new XmlTextWriter(CfgFilename, Encoding.UTF8);
 			wr.Formatting = Formatting.Indented;
 			wr.WriteStartElement("calcRoot");
 

@@ -42,7 +42,8 @@ namespace CommonUtils.Tests
 		[InlineData("x", "x 2", "Missing '='")]
 		public void Calculate_BadInput_ThrowsWithMessage(string equation, string variables, string message)
 		{
-			Exception e = Assert.ThrowsAny<Exception>(() => Calculate(equation, variables));
+			// the graph tab skips an equation that throws FormatException
+			Exception e = Assert.Throws<FormatException>(() => Calculate(equation, variables));
 			Assert.Contains(message, e.Message);
 		}
 

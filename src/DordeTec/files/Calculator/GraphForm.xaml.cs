@@ -110,7 +110,15 @@ namespace Calculator
                     continue;
 
                 parser = new EquationParser();
-                parser.Calculate(item.Equation, "x=1");
+                try
+                {
+                    parser.Calculate(item.Equation, "x=1");
+                }
+                catch (FormatException)
+                {
+                    // an equation that doesn't parse has no curve
+                    continue;
+                }
 
                 layer = new EquationLayer(parser, item);
                 m_canvas.Surface.AddLayer(layer);
@@ -187,7 +195,8 @@ namespace Calculator
             if (e.Key == Key.Space)
             {
                 GraphItem item = m_itemsListBox.SelectedItem as GraphItem;
-                if (item != null)
+                ListBoxItem container = m_itemsListBox.ItemContainerGenerator.ContainerFromItem(item) as ListBoxItem;
+                if (item != null && container != null && container.IsFocused)
                     item.IsEnabled = !item.IsEnabled;
             }
 
