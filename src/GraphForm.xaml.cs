@@ -34,7 +34,7 @@ namespace Calculator
         }
         #endregion
 
-        #region Constructrion
+        #region Construction
 
         private bool m_loaded = false;
         private ColorListPopup m_colorPopup;
@@ -76,8 +76,7 @@ namespace Calculator
 
         void Surface_SurfaceMouseMove(CanvasSurface surface, Point surfacePoint)
         {
-            string str = string.Format("X: {0}, Y: {1}", surfacePoint.X.ToString("0.000"), surfacePoint.Y.ToString("0.000"));
-            m_label.Text = str;
+            m_label.Text = string.Format("X: {0}, Y: {1}", surfacePoint.X.ToString("0.000"), surfacePoint.Y.ToString("0.000"));
         }
 
         // center the graph to (0, 0) of graph domain
